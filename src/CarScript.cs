@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class CarScript : MonoBehaviour
+{
+    // A ball that sticks to the car rides on this object.
+    public GameObject car;
+}
