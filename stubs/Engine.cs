@@ -145,6 +145,10 @@ namespace UnityEngine
             if (was != gameObject.activeInHierarchy) Engine.Propagate(gameObject, !was);
         }
 
+        public int childCount => children.Count;
+
+        public Transform GetChild(int index) => children[index];
+
         public void Rotate(Vector3 eulers)
         {
             localRotation = localRotation * Quaternion.Euler(eulers);
