@@ -32,7 +32,7 @@ public static class Program
         scene.Run(1.5f);
         Console.WriteLine("Ball at " + scene.ball.transform.position + ", highest point " + scene.ball.highestPoint.ToString("F2")
             + ", missed: " + scene.ball.missed + ", undecided balls: " + scene.game.undecidedBallCount);
-        scene.Run(4);
+        scene.Run(8);
         Console.WriteLine("Ball shown: " + scene.ball.gameObject.activeSelf + ", missed: " + scene.ball.missed
             + ", balls in play: " + scene.game.currentBallCount + ", undecided balls: " + scene.game.undecidedBallCount);
 
