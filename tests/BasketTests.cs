@@ -69,6 +69,9 @@ public class BasketTests : GameTest
         Assert.False(scene.game.slowmoScreenshotReady);
         Assert.Contains("Render: camera Main Camera into 720x1280", reports);
         Assert.Null(Camera.main.targetTexture);
+
+        Hit(scene, scene.rim.gameObject, new Vector2(1.4f, 1.36f), new Vector2(2, -3), new Vector2(0, -1));
+        Assert.Equal(lift * 0.98f, scene.ball.lastBounceMagnitude, 3);
     }
 
     [Fact]
