@@ -42,8 +42,7 @@ public class GameScene
         GameObject root = new GameObject("Scene");
         root.SetActive(false);
 
-        GameObject particle = Make("ballFloatParticle", null, 0, 0, typeof(SpriteRenderer), typeof(BallFloatParticleScript));
-        Resources.RegisterPrefab(GameState.prefabsPath + "ballFloatParticle", particle);
+        Resources.RegisterPrefab(GameState.prefabsPath + "ballFloatParticle", Make("ballFloatParticle", null, 0, 0, typeof(SpriteRenderer), typeof(BallFloatParticleScript)));
         Resources.RegisterPrefab(GameState.prefabsPath + "bird", Make("bird", null, 0, 0, typeof(SpriteRenderer), typeof(BirdScript)));
         Resources.RegisterPrefab(GameState.prefabsPath + "UIConfetti", Make("UIConfetti", null, 0, 0, typeof(RectTransform), typeof(Image), typeof(UIDiamondScript)));
 
