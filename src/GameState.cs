@@ -221,12 +221,12 @@ public class GameState : MonoBehaviour
     /// </summary>
     public void UnlockEnvironments()
     {
-        int count = characterItems.Count(item => item.unlocked);
-        if (count > unlockedEnvironmentsCount)
+        CountUnlockedCharacterItems();
+        if (unlockedCharacterItemsCount > unlockedEnvironmentsCount)
         {
             newEnvUnlocked = true;
         }
-        unlockedEnvironmentsCount = count;
+        unlockedEnvironmentsCount = unlockedCharacterItemsCount;
     }
 
     /// <summary>A locked ball from the range the prize draws (2 to 75), or -1 when none is locked.</summary>
