@@ -108,7 +108,7 @@ namespace UnityEngine
     {
         internal static readonly Dictionary<string, GameObject> prefabs = new Dictionary<string, GameObject>();
 
-        /// <summary>Stand-in only: makes an object the prefab at path. Build it inactive: as an asset it gets no messages.</summary>
+        /// <summary>Stand-in only: makes an object the prefab at path. As an asset it is in no hierarchy and gets no messages.</summary>
         public static void RegisterPrefab(string path, GameObject prefab)
         {
             Engine.objects.Remove(prefab);

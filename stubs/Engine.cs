@@ -92,7 +92,6 @@ namespace UnityEngine
         /// <summary>Sends Awake/OnEnable or OnDisable down an object and its children.</summary>
         internal static void Propagate(GameObject go, bool on)
         {
-            if (go.isAsset) return;
             foreach (MonoBehaviour b in go.components.OfType<MonoBehaviour>().ToList())
             {
                 if (go.activeInHierarchy != on) return;

@@ -53,7 +53,7 @@ namespace UnityEngine
 
         public Transform transform => (Transform)components[0];
         public bool activeSelf => active;
-        public bool activeInHierarchy => active && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
+        public bool activeInHierarchy => !isAsset && active && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
 
         public void SetActive(bool value)
         {
@@ -74,7 +74,7 @@ namespace UnityEngine
             Component c = (Component)Activator.CreateInstance(type, true);
             c.gameObject = this;
             components.Add(c);
-            if (c is MonoBehaviour b && activeInHierarchy && !isAsset) b.Wake();
+            if (c is MonoBehaviour b && activeInHierarchy) b.Wake();
             return c;
         }
 
@@ -143,7 +143,7 @@ namespace UnityEngine
             set
             {
                 on = value;
-                if (this is MonoBehaviour b && gameObject.activeInHierarchy && !gameObject.isAsset)
+                if (this is MonoBehaviour b && gameObject.activeInHierarchy)
                 {
                     if (on) b.Wake(); else b.Sleep();
                 }
