@@ -21,13 +21,12 @@ public class BirdScript : MonoBehaviour
         sr.sprite = sprites[0];
         life = 0.0f;
         offset = 0;
-
-        type = 0;
     }
 
     void OnEnable()
     {
         life = 0.0f;
+        offset = 0;
     }
 
     void Update()
@@ -42,8 +41,9 @@ public class BirdScript : MonoBehaviour
         // the sheet needs 2*(type+1) sprites.
         int spriteIndex = Mathf.FloorToInt(life / flapSpeed) % 2;
         sr.sprite = sprites[spriteIndex + type*2];
-        // A 0.01 upward nudge on the wings-down frame gives a small bob.
-        transform.position = transform.position + direction * speed * Time.deltaTime + new Vector3(0, 1, 0) * spriteIndex * 0.01f;
+        // The wings-down frame sits 0.01 higher; offset holds the raise now applied, so the bird bobs.
+        transform.position = transform.position + direction * speed * Time.deltaTime + new Vector3(0, 1, 0) * (spriteIndex * 0.01f - offset);
+        offset = spriteIndex * 0.01f;
 
         // Birds only travel rightward, so the only exit check is the right edge.
         if (transform.position.x > GameState.canvasWidth)

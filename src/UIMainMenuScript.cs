@@ -35,9 +35,9 @@ public class UIMainMenuScript : MonoBehaviour {
 
 		float playTime = GameState.Instance.totalPlayTime;
 		coinsText.GetComponent<Text> ().text = GameState.Instance.totalCoins.ToString ();
-		// Hours:minutes:seconds from total seconds, e.g. 3725 gives 01:02:05; seconds are
-		// formatted from the float remainder.
-		playTimeText.GetComponent<Text> ().text = string.Format(GameState.GetLocalisedString(6)+" {0:00}:{1:00}:{2:00}", Mathf.Floor(playTime / 3600),  Mathf.Floor((playTime - Mathf.Floor(playTime / 3600) * 3600) /60),  (playTime % 60));
+		// Hours:minutes:seconds from total seconds, e.g. 3725 gives 01:02:05; each part is
+		// floored.
+		playTimeText.GetComponent<Text> ().text = string.Format(GameState.GetLocalisedString(6)+" {0:00}:{1:00}:{2:00}", Mathf.Floor(playTime / 3600),  Mathf.Floor((playTime - Mathf.Floor(playTime / 3600) * 3600) /60),  Mathf.Floor(playTime % 60));
 
 		// Hints flash only until the first prize has been won.
 		if (!GameState.Instance.firstWinPrize && GameState.Instance.firstShop) {
