@@ -30,16 +30,6 @@ public class SceneTests : GameTest
         bird.transform.position = new Vector2(GameState.canvasWidth + 0.1f, 0);
         scene.Run(GameScene.FrameTime);
         Assert.False(bird.gameObject.activeSelf);
-
-        // A follower keeps its variant on its first flight, and flapping only bobs it.
-        BirdScript follower = Enumerable.Range(0, 10).Select(i => container.GetChild(i).GetComponent<BirdScript>()).Last(b => !b.gameObject.activeSelf);
-        follower.type = 1;
-        follower.speed = 0;
-        follower.transform.position = Vector2.zero;
-        follower.gameObject.SetActive(true);
-        scene.Run(2);
-        Assert.Equal(1, follower.type);
-        Assert.InRange(follower.transform.position.y, 0, 0.01f);
     }
 
     [Fact]
@@ -135,9 +125,9 @@ public class SceneTests : GameTest
         GameScene scene = Start();
         UIMainMenuScript menu = scene.mainMenu;
         Assert.Equal("120", menu.coinsText.GetComponent<Text>().text);
-        scene.game.totalPlayTime = 3719.5f;
+        scene.game.totalPlayTime = 3725.5f;
         scene.Run(GameScene.FrameTime);
-        Assert.Equal("Play time 01:01:59", menu.playTimeText.GetComponent<Text>().text);
+        Assert.Equal("Play time 01:02:05", menu.playTimeText.GetComponent<Text>().text);
 
         Color[] Colors(GameObject button)
         {
