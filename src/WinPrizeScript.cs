@@ -88,7 +88,7 @@ public class WinPrizeScript : MonoBehaviour {
 		PrizeInfoText.SetActive (false);
 		PrizeClaimedButtons.SetActive (false);
 		// A prize costs 100 diamonds; below that the retry button is disabled and greyed.
-		WinPrizeAgainButton.GetComponent<Button> ().enabled = GameState.Instance.totalCoins >= 100 ? true : false;
+		WinPrizeAgainButton.GetComponent<Button> ().enabled = GameState.Instance.totalCoins >= 100;
 		WinPrizeAgainButton.GetComponent<Image> ().color = GameState.Instance.totalCoins >= 100 ? Color.white : new Color(0.25f,0.25f,0.25f,1);
 		DiamondText.GetComponent<Text> ().text = GameState.Instance.totalCoins.ToString();
 		DiamondWrapper.SetActive (true);
@@ -198,9 +198,9 @@ public class WinPrizeScript : MonoBehaviour {
 				GameState.Instance.lastNewCharacter++; 
 				if (GameState.Instance.lastNewCharacter > 3) {
 					GameState.Instance.lastNewCharacter = 0;
-					int _lockedCharacterBallIndex = GameState.Instance.PickRandomLockedCharacter ();
-					if (_lockedCharacterBallIndex > -1) {
-						wonPrizeIndex = _lockedCharacterBallIndex;
+					int _lockedCharacterIndex = GameState.Instance.PickRandomLockedCharacter ();
+					if (_lockedCharacterIndex > -1) {
+						wonPrizeIndex = _lockedCharacterIndex;
 						wonItemCharacter = GameState.characterItems [wonPrizeIndex];
 						wasUnlockedAlready = wonItemCharacter.unlocked;
 					}
@@ -285,8 +285,7 @@ public class WinPrizeScript : MonoBehaviour {
 				PrizeBoxCharacter.GetComponent<RectTransform> ().localScale = Vector3.Lerp (new Vector3 (baseBoxScale, baseBoxScale, 1), new Vector3 (zoomBoxScale, zoomBoxScale, 1), t);
 				yield return null;
 			}
-			GameObject gift = PrizeBoxCharacter;
-			gift.GetComponent<RectTransform> ().anchoredPosition = new Vector2(0,-50);
+			PrizeBoxCharacter.GetComponent<RectTransform> ().anchoredPosition = new Vector2(0,-50);
 			PrizeBoxCharacter.GetComponent<RectTransform> ().localScale = new Vector3 (zoomBoxScale, zoomBoxScale, 1);
 		}
 
@@ -304,10 +303,10 @@ public class WinPrizeScript : MonoBehaviour {
 
 		// shake
 		float shakeDuration = 2;
-		float m_shakeFrequency = 15f;
-		float m_shakeBounds = 25;
+		float shakeFrequency = 15f;
+		float shakeBounds = 25;
 
-		Vector2 m_shakeStartDir = new Vector2 (1, 1);
+		Vector2 shakeStartDir = new Vector2 (1, 1);
 		float shakeStartTime = Time.time;
 
 
@@ -315,12 +314,12 @@ public class WinPrizeScript : MonoBehaviour {
 
 			float shakeTimer = Time.time - shakeStartTime;
 			float t = shakeTimer / shakeDuration;
-			float freq = Mathf.Lerp (m_shakeFrequency, 4 * m_shakeFrequency, t);
+			float freq = Mathf.Lerp (shakeFrequency, 4 * shakeFrequency, t);
 			// Amplitude decays from 25 to 0 while frequency rises from 15 to 60 over 2 s; y uses
 			// double frequency for a figure-eight wobble.
-			Vector2 offset = new Vector2 (Mathf.Lerp(m_shakeBounds, 0, t) * Mathf.Sin (shakeTimer * freq), Mathf.Lerp(m_shakeBounds, 0, t) * Mathf.Sin (shakeTimer * freq *2));
+			Vector2 offset = new Vector2 (Mathf.Lerp(shakeBounds, 0, t) * Mathf.Sin (shakeTimer * freq), Mathf.Lerp(shakeBounds, 0, t) * Mathf.Sin (shakeTimer * freq *2));
 			// The -50 keeps the shake centred on the slot the box slid into.
-			Vector2 shakeOffset = new Vector2 (offset.x * m_shakeStartDir.x, -50 + offset.y * m_shakeStartDir.y);
+			Vector2 shakeOffset = new Vector2 (offset.x * shakeStartDir.x, -50 + offset.y * shakeStartDir.y);
 			if (_prizeType == 1) {
 				PrizeBoxBall.transform.localPosition = shakeOffset;
 			} else {
@@ -379,7 +378,7 @@ public class WinPrizeScript : MonoBehaviour {
 
 		}
 
-		WinPrizeAgainButton.GetComponent<Button> ().enabled = GameState.Instance.totalCoins >= 100 ? true : false;
+		WinPrizeAgainButton.GetComponent<Button> ().enabled = GameState.Instance.totalCoins >= 100;
 		WinPrizeAgainButton.GetComponent<Image> ().color = GameState.Instance.totalCoins >= 100 ? Color.white : new Color(0.25f,0.25f,0.25f,1);
 
 		// enable sharing buttons
