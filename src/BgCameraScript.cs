@@ -12,11 +12,9 @@ public class BgCameraScript : MonoBehaviour
     {
         // The pixel scale treats 227 screen pixels as one art height. The orthographic size then
         // becomes 227/2 * 0.1 ≈ 11.35 units regardless of resolution.
-        float scale = Screen.height / 227f;
-        mainCameraScale = scale;
+        mainCameraScale = Screen.height / 227f;
         unitsPerPixel = 1 / textureSize;
-        float desiredZ = mainCameraScale;
-        Camera.main.orthographicSize = Screen.height / 2f * unitsPerPixel / desiredZ;
+        Camera.main.orthographicSize = Screen.height / 2f * unitsPerPixel / mainCameraScale;
     }
 
 

@@ -13,7 +13,7 @@ public class UIGameScript : MonoBehaviour {
 
 		// Wider than 0.6 width/height matches the canvas to height; narrow portrait screens match
 		// to width.
-		if ((float)Screen.width / (float)Screen.height > 0.6f) {
+		if ((float)Screen.width / Screen.height > 0.6f) {
 			UICanvas.GetComponent<CanvasScaler> ().matchWidthOrHeight = 1;
 		} else {
 			UICanvas.GetComponent<CanvasScaler> ().matchWidthOrHeight = 0;
